@@ -110,10 +110,10 @@ public class GameManagerV2 : MonoBehaviour
         {
             case GameState.Playing:
             {
+                DebugFunction();
                 if (movingTile != null)
                 {
-                    // An overshoot ends the round even without a tap; the tap check below can
-                    // still run in the same frame.
+                    // An overshoot ends the round even without a tap; the tap is then not checked.
                     if (movingTile.CheckOvershot(LatestTile.isometricTransform, snapLeniency))
                     {
                         UIHandler.ShowUI(1F);
@@ -122,7 +122,7 @@ public class GameManagerV2 : MonoBehaviour
 
                     // With touches present, only a touch that began this frame counts, so holding
                     // a finger down does not keep attaching tiles.
-                    if (Input.GetMouseButtonDown(0) || Input.touchCount > 0)
+                    else if (Input.GetMouseButtonDown(0) || Input.touchCount > 0)
                     {
                         if (Input.touchCount > 0)
                         {

@@ -63,8 +63,8 @@ public class GooglePlayIntegration : MonoBehaviour
     }
 
     /// <summary>
-    /// connected is set after the coroutine is started inside the load callback, so on a successful
-    /// load it can still read false here when it is the first load.
+    /// connected is set before the load callback starts this coroutine, so it tells whether the first
+    /// load succeeded.
     /// </summary>
     private IEnumerator FirstLoad()
     {
@@ -108,6 +108,7 @@ public class GooglePlayIntegration : MonoBehaviour
         {
             if (ok)
             {
+                connected = true;
                 var globalScore = lb.scores;
                 // An empty leaderboard leaves the cached best scores and name unchanged.
                 if (globalScore != null && globalScore.Length > 0)
@@ -125,7 +126,6 @@ public class GooglePlayIntegration : MonoBehaviour
                 }
                 else
                     StartCoroutine(callback);
-                connected = true;
             }
             else
             {

@@ -40,7 +40,7 @@ public class IsometricTile : MonoBehaviour
         return new Vector3
         {
             x = (iso2.x + iso2.y) * tileWidthRatio * spacing,
-            y = (iso2.y - iso2.x) * tileHeightRatio * spacing / 2,
+            y = (iso2.y - iso2.x) * tileHeightRatio * spacing,
             z = z
         };
     }

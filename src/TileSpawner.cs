@@ -20,9 +20,8 @@ public class TileSpawner : MonoBehaviour
         Vector2 direction = new Vector2();
         var transform = latestTile.isometricTransform;
         
-        // The upper bound is exclusive, so only types 1 to 3 are rolled; type 4 arises only from
-        // the side switch in case 3.
-        int type = Random.Range(1, 4);
+        // The upper bound is exclusive, so this rolls types 1 to 4.
+        int type = Random.Range(1, 5);
         switch (type)
         {
             case 1:
