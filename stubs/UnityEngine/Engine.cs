@@ -206,7 +206,7 @@ namespace UnityEngine
 
     public enum KeyCode { Escape }
 
-    public enum TouchPhase { Began, Stationary }
+    public enum TouchPhase { Began }
 
     public struct Touch
     {

@@ -80,7 +80,7 @@ namespace UnityEngine
     public class AudioSource : Behaviour
     {
         public AudioClip clip;
-        public bool isPlaying { get; private set; }
+        private bool isPlaying;
 
         public void Play()
         {
