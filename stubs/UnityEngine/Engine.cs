@@ -43,7 +43,7 @@ namespace UnityEngine
 
         public static void DontDestroyOnLoad(Object target) { }
 
-        public static T[] FindObjectsOfType<T>() => Host.Active().SelectMany(g => g.components).OfType<T>().ToArray();
+        public static T[] FindObjectsOfType<T>() => Host.Components<T>().ToArray();
     }
 
     public class GameObject : Object
@@ -325,14 +325,15 @@ namespace UnityEngine
 
         internal static IEnumerable<GameObject> Active() => objects.Where(g => g.activeInHierarchy).ToList();
 
-        private static List<Behaviour> Behaviours() =>
-            Active().SelectMany(g => g.components).OfType<Behaviour>().Where(b => b.awoken && b.enabled).ToList();
+        internal static IEnumerable<T> Components<T>() => Active().SelectMany(g => g.components).OfType<T>().ToList();
+
+        private static IEnumerable<Behaviour> Behaviours() => Components<Behaviour>().Where(b => b.awoken && b.enabled).ToList();
 
         /// <summary>Awake for each new behaviour on an active object, once the scene runs.</summary>
         internal static void AwakeIfRunning()
         {
             if (!running) return;
-            foreach (var b in Active().SelectMany(g => g.components).OfType<Behaviour>().Where(b => !b.awoken).ToList())
+            foreach (var b in Components<Behaviour>().Where(b => !b.awoken))
             {
                 b.awoken = true;
                 Send(b, "Awake");
