@@ -114,7 +114,9 @@ public class GooglePlayIntegration : MonoBehaviour
                 if (globalScore != null && globalScore.Length > 0)
                 {
                     globalBestScore = globalScore[0].value;
-                    bestScore = lb.localUserScore.value;
+                    // A player who never reported a score has none here, and keeps the cached best.
+                    if (lb.localUserScore != null)
+                        bestScore = lb.localUserScore.value;
                     // The callback runs only after the top player's name is loaded, so menus see
                     // bestName already set.
                     Social.LoadUsers(new[] { (globalScore[0].userID) },

@@ -79,13 +79,13 @@ namespace GooglePlayGames
             public IScore[] scores { get; private set; }
             public IScore localUserScore { get; private set; }
 
-            /// <summary>The board's scores best first, and the local player's own.</summary>
+            /// <summary>The board's scores best first, and the local player's own, none if never reported.</summary>
             public void LoadScores(Action<bool> callback)
             {
                 if (!Offline)
                 {
                     scores = Ranked(id);
-                    localUserScore = new Entry(LocalPlayerId, Board(id).GetValueOrDefault(LocalPlayerId));
+                    localUserScore = Board(id).TryGetValue(LocalPlayerId, out var own) ? new Entry(LocalPlayerId, own) : null;
                 }
                 Answer(callback);
             }
