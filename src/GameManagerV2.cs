@@ -67,6 +67,9 @@ public class GameManagerV2 : MonoBehaviour
         colorOffset = Random.Range(0, colors.Length);
         Score = 0;
         tilesFell = false;
+        // A drop still running from the last round, as after Esc to the menu, would take this
+        // round's tiles from the collection.
+        StopAllCoroutines();
 
         // The collection is static and outlives a round, so it must be emptied before the start
         // tile re-adds itself, or AddToDictionary would throw on a duplicate key.

@@ -24,6 +24,8 @@ public class UIHandler : MonoBehaviour
     /// </summary>
     public void PostAuthenticateStart()
     {
+        // Esc from a loss can come before the end screen; it must not show over the menu later.
+        StopAllCoroutines();
         menuPanel.SetActive(true);
         gamePanel.SetActive(false);
         endPanel.SetActive(false);

@@ -176,6 +176,21 @@ public class JobTests
     {
         var scene = Start();
         scene.Press('p');
+        // Esc and Play before the stack has fallen and the end screen shown: neither reaches the new round.
+        Host.Step(1 / 60f);
+        scene.Press(' ');
+        Host.Step(1 / 60f);
+        scene.Press('\x1b');
+        Host.Step(1 / 60f);
+        scene.Press('p');
+        Run(0.3f);
+        Assert.Single(MoveTile.TileCollection);
+        Assert.Equal(new Vector2(-2, 0), scene.Manager.LatestTile.isometricTransform);
+        TapInTime(scene);
+        Assert.Equal(1, scene.Manager.Score);
+        Run(1);
+        Assert.False(scene.Ui.endPanel.activeSelf);
+
         Lose(scene);
         scene.Press('\x1b');
         Host.Step(1 / 60f);
