@@ -49,12 +49,12 @@ public class IsometricTile : MonoBehaviour
     {
         Vector2 result = new Vector2();
 
-        float worldX = world.x / tileWidthRatio * spacing;
-        float worldY = world.y / tileHeightRatio * spacing;
+        float worldX = world.x / (tileWidthRatio * spacing) * isoScale;
+        float worldY = world.y / (tileHeightRatio * spacing) * isoScale;
 
         // Flooring puts any point inside a cell onto that cell's whole-number coordinates.
         result.y = Mathf.Floor((worldX + worldY) / 2);
-        result.x = Mathf.Floor(worldX - result.y);
+        result.x = Mathf.Floor((worldX - worldY) / 2);
 
         return result;
     }

@@ -54,11 +54,12 @@ public class RuleTests
     }
 
     [Fact]
-    public void IsoToWorldFollowsItsOwnExample()
+    public void IsoToWorldFollowsItsOwnExampleAndWorldToIsoFindsTheCell()
     {
         var world = IsometricTile.IsoToWorldCoordinate(new Vector2(100, 0), 0);
         Assert.Equal(75, world.x, 3);
         Assert.Equal(-63, world.y, 3);
+        Assert.Equal(new Vector2(3, 1), IsometricTile.WorldToIsoCoordinate(IsometricTile.IsoToWorldCoordinate(new Vector2(3.25f, 1.75f), 0)));
     }
 
     [Fact]
