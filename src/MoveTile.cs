@@ -82,7 +82,6 @@ public class MoveTile : IsometricTile
 
         if (glow && !stop && !fade)
         {
-            Color originalColor = originalGlowColor;
             // The brightness offset swings between 0 and 0.2, taking about 0.4 seconds each way.
             colorChangeRate = Time.deltaTime/2.0f * colorChangeFactor;
             if (colorOffset > 0.2f)
@@ -96,7 +95,7 @@ public class MoveTile : IsometricTile
                 colorChangeFactor = 1;
             }
             colorOffset += colorChangeRate;
-            sRenderer.color = originalColor.ModifyBrightness(colorOffset);
+            sRenderer.color = originalGlowColor.ModifyBrightness(colorOffset);
         }
 
         if (fade)
